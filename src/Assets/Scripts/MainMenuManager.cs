@@ -1,0 +1,43 @@
+using UnityEngine.SceneManagement;
+using UnityEngine;
+using UnityEngine.UI;
+using System.IO;
+
+public class MainMenuManager : MonoBehaviour
+{
+    [SerializeField]
+    private Button playButton;
+    [SerializeField]
+    private Button quitButton;
+    [SerializeField]
+    private Button newGameButton;
+    void Start()
+    {
+        playButton.onClick.AddListener(handlePlayButton);
+        quitButton.onClick.AddListener(handleQuitButton);
+        newGameButton.onClick.AddListener(handleNewGameButton);
+    }
+
+    private void handleNewGameButton()
+    {
+        if (File.Exists(Constants.path))
+        {
+            File.Delete(Constants.path);
+        }
+        if (File.Exists(Constants.path2))
+        {
+            File.Delete(Constants.path2);
+        }
+        SceneManager.LoadScene(1);
+    }
+
+    private void handleQuitButton()
+    {
+        Application.Quit();
+    }
+
+    private void handlePlayButton()
+    {
+        SceneManager.LoadScene(1);
+    }
+}

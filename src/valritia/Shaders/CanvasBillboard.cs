@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CanvasBillboard : MonoBehaviour
+{
+    Camera mainCamera;
+    // Start is called before the first frame update
+    void Start()
+    {
+        mainCamera = FindObjectOfType<Camera>();
+        if (!mainCamera)
+        {
+            Debug.LogError("didnt find mainCamera");
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        transform.LookAt(mainCamera.transform, Vector3.up);
+    }
+    
+}
