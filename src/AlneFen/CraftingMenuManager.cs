@@ -218,7 +218,7 @@ public class CraftingMenuManager : MonoBehaviour
 
             for (int i = 0; i < requiredResources.Count; i++) // remove all required resources from inventory
             {
-                inventoryManager.RemoveItemRecursive(requiredResources[i].itemType, requiredResources[i].quantity);
+                inventoryManager.RemoveItemRecursive(requiredResources[i].itemType, requiredResources[i].quantity, 0);
             }
 
             if (recipe.finalItem.name == "Ship") // if crafted ship, spawn the ship and display this in th notification
@@ -246,11 +246,11 @@ public class CraftingMenuManager : MonoBehaviour
                     usable.itemModifier = (int)(usable.itemBaseModifier * 2);
                 }
 
-                inventoryManager.AddItem(usable, recipe.craftCount);
+                inventoryManager.AddItem(usable, recipe.craftCount, 0, -1);
             }
             else // normal base resource
             {
-                inventoryManager.AddItem(recipe.finalItem, recipe.craftCount);
+                inventoryManager.AddItem(recipe.finalItem, recipe.craftCount, 0, -1);
             }
 
             EnableOrDisableCraftButton();

@@ -1,20 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class SquareHide : MonoBehaviour
+public partial class SquareHide : MonoBehaviour
 {
 
-    public Image selfImage;
-    public Constants.HideMiniGamePieceType hideMiniGamePieceType;
-    public bool active;
-    public Image shapeImage;
-
     public Button button;
-    public HideMiniGame hideMiniGame;
-    public bool top, bottom, left, right;
-
-    public bool rotating = false;
-
     public CanvasGroup canvasGroup;
 
 

@@ -6,7 +6,6 @@ using UnityEngine.InputSystem.UI;
 using UnityEngine.UI;
 using TMPro;
 using System;
-using UnityEngine.PlayerLoop;
 
 public class StoneMiniGame : MonoBehaviour
 {

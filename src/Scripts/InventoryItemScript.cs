@@ -199,7 +199,7 @@ public class InventoryItem : MonoBehaviour,
     {
         if (hoverImageActive)
         {
-            if (inputDeviceManager.CurrentGameDevice == InputDeviceManager.GameDevice.keybaordAndMouse)
+            if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.MouseKeyboard)
             {
                 Vector2 mousePos = mousePosition.action.ReadValue<Vector2>();
                 hoverImage.transform.position = new Vector3(mousePos.x + 20,
@@ -252,7 +252,7 @@ public class InventoryItem : MonoBehaviour,
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (inputDeviceManager.CurrentGameDevice == InputDeviceManager.GameDevice.keybaordAndMouse)
+        if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.MouseKeyboard)
         {
             transform.position = mouseLocation.action.ReadValue<Vector2>();
         }

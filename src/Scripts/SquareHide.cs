@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class SquareHide : MonoBehaviour, IPointerClickHandler
+public partial class SquareHide : MonoBehaviour, IPointerClickHandler
 {
     public Image selfImage;
     public Image shapeImage;

@@ -171,7 +171,7 @@ public class InventoryManager : MonoBehaviour
             {
                 for (int i = 0; i < requiredRecipe.requiredResources.Count; i++)
                 {
-                    int quantity = (int)Math.Round(requiredRecipe.requiredResources[i].quantity * (item.durability / 100f));
+                    int quantity = (int)Math.Round(requiredRecipe.requiredResources[i].quantity * (inventoryItem.ItemDurability / 100f));
                     AddItem(requiredRecipe.requiredResources[i].itemType, quantity, 0, -1);
                 }
                 Destroy(inventoryItem.gameObject);
@@ -241,7 +241,7 @@ public class InventoryManager : MonoBehaviour
                 if (child.item.GetType() == typeof(UsableItem))
                 {
                     UsableItem item = (UsableItem)child.item;
-                    durability.Add(item.durability);
+                    durability.Add(child.ItemDurability);
                     itemModifier.Add(item.itemModifier);
                 }
                 else

@@ -28,7 +28,8 @@ public static class Constants
     public enum GameDevice
     {
         MouseKeyboard,
-        Gamepad
+        Gamepad,
+        KeyboardMouse = MouseKeyboard
     }
     
     public enum SpawnPointType
@@ -70,6 +71,9 @@ public static class Constants
         TanningRack,
         AlchemyTable,
         Shipyard,
+        Campfire,
+        House,
+        Tower
     }
     
     public enum UI
@@ -83,7 +87,8 @@ public static class Constants
     public enum EnemyType
     {
         Melee,
-        Ranged
+        Ranged,
+        Scout = Ranged
     }
     public enum HideMiniGamePieceType
     {
@@ -123,7 +128,8 @@ public static class Constants
     {
         Inexperienced, 
         Proficient,
-        Masterful
+        Masterful,
+        Novice = Inexperienced
     }
     
     

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Windows;
 
 [System.Serializable]
 public class PlayerData

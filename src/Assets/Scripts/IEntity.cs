@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Anything that can be hit: the player, enemies, natives and animals
+public interface IEntity
+{
+    void takeDamage(int damage, GameObject attacker);
+}
