@@ -99,4 +99,50 @@ public class Jobs
         Game.Move(new Vector2(-1, 0), 12);
         Assert.InRange(Vector3.Distance(Constants.IslandCenterCoord, player.position), 160, 170);
     }
+
+    [Fact]
+    public void Gather_BushAtOnce_TreeByWoodMiniGame()
+    {
+        NewGame();
+        GameObject bush = Nearest(g => g.name == "HerbResourceSpawnPoint(Clone)");
+        WalkTo(bush.transform.position);
+        Game.Perform("Interact");
+        Game.Frame();
+        Assert.Equal(1, Count("Herb"));
+        Assert.True(Noted("Gathered 1 Herb"));
+        Assert.Equal(0.5f, ThePlayer.gatheringSkillValue);
+        SpawnPointUiManager bar = bush.GetComponentInChildren<SpawnPointUiManager>();
+        Game.Wait(5);
+        Assert.True(bar.gameObject.activeSelf);
+        Game.Perform("Interact");
+        Game.Frame();
+        Assert.Equal(1, Count("Herb"));
+        Game.Wait(5.1f);
+        Assert.False(bar.gameObject.activeSelf);
+
+        GameObject tree = Nearest(g => g.name == "WoodResourceSpawnPoint(Clone)");
+        WalkTo(tree.transform.position);
+        Game.Perform("Interact");
+        Game.Frame();
+        RectTransform polygon = (RectTransform)GameObject.Find("WoodMiniGame(Clone)").transform.Find("Polygon");
+        Assert.True(ThePlayer.playsMinigame);
+        Game.Perform("MiniGame");
+        RectTransform cut = (RectTransform)GameObject.Find("Cut(Clone)").transform;
+        Game.Wait(0.3f);
+        Game.Perform("MiniGame");
+        Game.Frame();
+        Assert.False(cut);
+        for (int hit = 0; hit < 4; hit++)
+        {
+            if (hit > 0) Assert.True(Until(() => Mathf.Abs(polygon.anchoredPosition.y - cut.anchoredPosition.y) < 10, 2));
+            Game.Perform("MiniGame");
+            if (hit == 0) cut = (RectTransform)GameObject.Find("Cut(Clone)").transform;
+            Game.Frame();
+        }
+        Assert.Equal(1, Count("Wood"));
+        Assert.False(GameObject.Find("WoodMiniGame(Clone)"));
+        Assert.False(ThePlayer.playsMinigame);
+        Assert.Equal(Constants.SkillLevel.Proficient, ThePlayer.gatheringSkillLevel);
+        Assert.True(Noted("Gathering skill upgraded to Proficient!"));
+    }
 }

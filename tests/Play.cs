@@ -48,12 +48,13 @@ static class Play
         return done();
     }
 
-    // walks with the Move action straight to the point
-    public static void WalkTo(Vector3 target)
+    // walks with the Move action straight to the point, or after something that moves
+    public static void WalkTo(Vector3 target) => WalkTo(() => target);
+    public static void WalkTo(Func<Vector3> target)
     {
         Until(() =>
         {
-            Vector3 d = target - ThePlayer.transform.position;
+            Vector3 d = target() - ThePlayer.transform.position;
             Vector2 step = new Vector2(d.x, d.z) / 0.5f;
             if (step.magnitude < 0.2f) return true;
             Game.Perform("Move", false, step.magnitude > 1 ? step.normalized : step);
@@ -65,6 +66,14 @@ static class Play
 
     public static GameObject Nearest(Func<GameObject, bool> which) =>
         All<Transform>().Select(t => t.gameObject).Where(which).OrderBy(g => Vector3.Distance(g.transform.position, ThePlayer.transform.position)).FirstOrDefault();
+
+    // drags the first inventory item of that name onto the slot (the inventory is open)
+    public static void DragItem(string item, string slot)
+    {
+        InventoryItem dragged = All<InventoryItem>().First(i => i.item.name == item && i.transform.parent.GetComponent<InventorySlot>());
+        Assert.True(Game.Drag(dragged.gameObject, Game.Slot(slot)));
+        Game.Frame();
+    }
 
     public static void OpenInventory()
     {
