@@ -35,7 +35,9 @@ public class FightJobs
         Assert.Equal(80, native.HP);
         Assert.Equal(95, ThePlayer.equippedMeleeWeaponItem.ItemDurability);
 
-        Game.Wait(1);
+        // it gives chase; run off, turn round and shoot it on its way
+        Game.Move(new Vector2(0, 1), 1);
+        Game.Move(new Vector2(0, -0.01f), 0.5f);
         Game.Perform("UseRangeWeapon");
         Game.Perform("Attack");
         Assert.True(Until(() => native.HP == 60, 1));
@@ -53,7 +55,7 @@ public class FightJobs
 
         Game.Perform("Heal");
         Game.Wait(1.1f);
-        Assert.Equal(hp + 10, ThePlayer.HP);
+        Assert.Equal(100, ThePlayer.HP);
         Assert.Equal(0, Count("Potion"));
 
         // a worn sword breaks on its next blow
@@ -266,13 +268,18 @@ public class FightJobs
         NewGame();
         AudioSource[] sources = Find<AudioManager>().GetComponentsInChildren<AudioSource>();
         Give("Arrow", 5);
-        Armed(("Bow", "range"));
+        Armed(("WoodenSword", "melee"), ("Bow", "range"));
         NativeManager native = Find<NativeManager>();
         WalkTo(() => native.transform.position);
         Assert.DoesNotContain(sources, s => s.isPlaying);
         Game.Perform("Attack");
-        Game.Wait(0.5f);
-        Assert.True(sources.Single(s => s.clip.name == "bowFire").isPlaying);
+        Game.Wait(1);
+        Assert.Contains(sources, s => s.isPlaying && s.clip.name.StartsWith("swordHit"));
         Assert.Contains(sources, s => s.isPlaying && s.clip.name.StartsWith("pain"));
+        Game.Wait(1);
+        Game.Perform("UseRangeWeapon");
+        Game.Perform("Attack");
+        Game.Frame();
+        Assert.True(sources.Single(s => s.clip.name == "bowFire").isPlaying);
     }
 }

@@ -37,6 +37,7 @@ public class Jobs
     [Fact]
     public void NewIsland_StandsOnItsZones()
     {
+        Vector3 center = Constants.centerPoint; // the zones are read before the native zone moves it
         NewGame();
         ProceduralGenerator generator = Find<ProceduralGenerator>();
         Assert.Equal(Constants.numberOfTrees, generator.Trees.Count);
@@ -67,8 +68,8 @@ public class Jobs
             int texture = Texture(p);
             bool inZone = texture == 2
                 || texture == 0 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.greedDirtPoint.x && p.z >= Constants.yellowGreenPoint.z && p.z <= Constants.greedDirtPoint.z
-                || texture == 5 && p.x >= Constants.centerPoint.x && p.x <= 197.9f && p.z >= Constants.yellowDirtPoint.z && p.z <= Constants.greedDirtPoint.z
-                || texture == 4 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.yellowDirtPoint.x && p.z >= 18 && p.z <= Constants.centerPoint.z;
+                || texture == 5 && p.x >= center.x && p.x <= 197.9f && p.z >= Constants.yellowDirtPoint.z && p.z <= Constants.greedDirtPoint.z
+                || texture == 4 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.yellowDirtPoint.x && p.z >= 18 && p.z <= center.z;
             Assert.True(inZone, point.name + " at " + p + " on texture " + texture);
         }
     }
