@@ -1,0 +1,123 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+// The rules the jobs rest on: damage, skill levels, and each gathering mini game won and missed.
+public class Rules
+{
+    [Theory]
+    [InlineData(null, false, 100, 30, 70)]             // plain hit
+    [InlineData("LeatherArmor", false, 100, 40, 70)]   // armour takes 25 %
+    [InlineData("LeatherArmor", false, 90, 110, 7.5f)] // armour keeps a killing blow below HP
+    [InlineData(null, true, 100, 150, 100)]            // the raised shield blocks it all
+    [InlineData(null, false, 100, 100, 0)]             // death
+    public void Damage_ArmourShieldDeath(string armour, bool shield, float hpBefore, int damage, float hpAfter)
+    {
+        NewGame();
+        if (armour != null) ThePlayer.equip((UsableItem)Item(armour), null);
+        if (shield)
+        {
+            ThePlayer.equip((UsableItem)Item("WoodenShield"), null);
+            Game.Perform("UseShield");
+        }
+        ThePlayer.HP = hpBefore;
+        ThePlayer.takeDamage(damage, Find<NativeManager>().gameObject);
+        if (hpAfter > 0) Assert.Equal(hpAfter, ThePlayer.HP, 3);
+        else Assert.True(!ThePlayer && Find<CorpseManager>());
+    }
+
+    [Fact]
+    public void GatheringSkill_ProficientAtOne_MasterfulAtTwo()
+    {
+        NewGame();
+        Player player = ThePlayer;
+        Constants.SkillLevel[] levels = Enumerable.Range(0, 5).Select(_ => { player.upgradeGatheringSkill(0.5f); return player.gatheringSkillLevel; }).ToArray();
+        Assert.Equal(new[] { Constants.SkillLevel.Inexperienced, Constants.SkillLevel.Proficient, Constants.SkillLevel.Proficient, Constants.SkillLevel.Masterful, Constants.SkillLevel.Masterful }, levels);
+        Game.Frame();
+        Assert.Equal(new[] { "Gathering skill upgraded to Masterful!", "Gathering skill upgraded to Proficient!" }, Notes);
+    }
+
+    static Transform OpenMiniGame(string spawnPoint, string game)
+    {
+        WalkTo(Nearest(g => g.name == spawnPoint).transform.position);
+        Game.Perform("Interact");
+        Game.Frame();
+        return GameObject.Find(game).transform;
+    }
+
+    static Vector2 At(Transform t) => ((RectTransform)t).anchoredPosition;
+
+    [Fact]
+    public void StoneMiniGame_HammerEachChiselThreeTimes()
+    {
+        NewGame();
+        Transform game = OpenMiniGame("StoneResourceSpawnPoint(Clone)", "StoneMiniGame(Clone)");
+        Transform hammer = game.Find("Hammer");
+        for (int hit = 0; hit < 9; hit++)
+        {
+            Vector2 chisel = At(game.Cast<Transform>().Last(t => t.name == "Chisel(Clone)"));
+            Game.Perform("Point", false, chisel + new Vector2(960, 540));
+            Assert.True(Until(() => Vector2.Distance(At(hammer), chisel) > 25, 5));
+            Assert.True(Until(() => Vector2.Distance(At(hammer), chisel) < 15, 5));
+            Game.Perform("MiniGame");
+            Game.Frame();
+        }
+        Assert.Equal(1, Count("Stone"));
+        Assert.False(game);
+        Assert.Equal(3, game.Cast<Transform>().Count(t => t.name == "Crack(Clone)"));
+    }
+
+    [Fact]
+    public void MiningMiniGame_MissResets_ThreeOresWin()
+    {
+        NewGame();
+        Transform game = OpenMiniGame("IronOreResourceSpawnPoint(Clone)", "MiningMiniGame(Clone)");
+        Transform polygon = game.Find("Polygon");
+        RectTransform Ore() => (RectTransform)game.Cast<Transform>().Last(t => t.name == "Ore(Clone)");
+        bool Over(RectTransform ore) => Mathf.Abs(At(polygon).x - ore.anchoredPosition.x) < ore.rect.width / 2 - 10;
+        RectTransform first = Ore();
+        Assert.True(Until(() => Mathf.Abs(At(polygon).x - first.anchoredPosition.x) > first.rect.width, 2));
+        Game.Perform("MiniGame");
+        Game.Frame();
+        Assert.Equal(105, Ore().rect.width);
+        for (int hit = 0; hit < 3; hit++)
+        {
+            RectTransform ore = Ore();
+            Assert.True(Until(() => Over(ore), 3));
+            Game.Perform("MiniGame");
+            Game.Frame();
+            if (hit < 2) Assert.Equal(90 - hit * 15, Ore().rect.width);
+        }
+        Assert.Equal(1, Count("Iron ore"));
+        Assert.False(game);
+    }
+
+    [Fact]
+    public void FiberMiniGame_MissResets_ThreeSquaresWin()
+    {
+        NewGame();
+        Transform game = OpenMiniGame("FiberResourceSpawnPoint(Clone)", "FiberMiniGame(Clone)");
+        Transform line = game.Find("Line");
+        Image[] squares = game.Find("Circle").Cast<Transform>().Select(t => t.GetComponent<Image>()).ToArray();
+        Assert.Equal(3, squares.Length);
+        Image Near(float within) => squares.FirstOrDefault(s => s.color == Color.white && Vector2.Distance(At(line), At(s.transform)) < within);
+
+        Assert.True(Until(() => Near(10), 3));
+        Game.Perform("MiniGame");
+        Assert.Single(squares, s => s.color != Color.white);
+        Assert.True(Until(() => squares.All(s => Vector2.Distance(At(line), At(s.transform)) > 60), 3));
+        Game.Perform("MiniGame");
+        Assert.All(squares, s => Assert.Equal(Color.white, s.color));
+        for (int hit = 0; hit < 3; hit++)
+        {
+            Assert.True(Until(() => Near(10), 3));
+            Game.Perform("MiniGame");
+        }
+        Game.Frame();
+        Assert.Equal(1, Count("Fiber"));
+        Assert.False(game);
+    }
+}
