@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Example
 {
-    // Starts the game at scene 0 and turns each typed line (or a piped file) into input, one frame loop between them.
+    // Starts the game at scene 0 and turns each typed line (or a piped file) into input; one frame runs after each input.
     public static class Program
     {
         public static void Main()
@@ -26,7 +26,7 @@ namespace Example
                 {
                     Console.WriteLine("? " + line + " (" + e.Message + ")");
                 }
-                Game.Frame();
+                if (!line.StartsWith("wait") && line != "look") Game.Frame();
             }
         }
 
@@ -42,7 +42,8 @@ namespace Example
                 case "right": case "east": return new Vector2(1, 0);
             }
             string[] xy = s.Split(',');
-            return new Vector2(Number(xy[0]), Number(xy[1]));
+            Vector2 v = new Vector2(Number(xy[0]), Number(xy[1]));
+            return v.magnitude > 1 ? v.normalized : v; // as a stick or a key composite delivers it
         }
 
         // one line, one input; false when the line means nothing here
