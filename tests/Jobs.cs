@@ -83,6 +83,7 @@ public class Jobs
         Game.Move(new Vector2(1, 0), 0.5f);
         Assert.InRange(player.position.x - start.x, 14, 16);
         Assert.InRange(player.rotation.eulerAngles.y, 80, 100);
+        Assert.Equal(player.position + new Vector3(0, 18, -14), Find<Camera>().transform.position);
 
         Vector3 before = player.position;
         Game.Perform("Dash");
