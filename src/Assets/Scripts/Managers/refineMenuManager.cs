@@ -197,6 +197,8 @@ public class refineMenuManager : MonoBehaviour
 
     }
 
+    bool OutputFull => outputSlot.GetComponentInChildren<InventoryItem>() is InventoryItem output && output.count >= Constants.maxItemCount;
+
     void AddRefineItem()
     {
         var outputItemObject = outputSlot.GetComponentInChildren<InventoryItem>();
@@ -221,7 +223,7 @@ public class refineMenuManager : MonoBehaviour
         if (!needCoal)
         {
             var neededBaseResourceCount = Constants.baseResourceRefineRatio[refinableItem.name];
-            while (refiningItem != null && refiningItem.count >= neededBaseResourceCount)
+            while (refiningItem != null && refiningItem.count >= neededBaseResourceCount && !OutputFull)
             {
                 finished = false;
                 float elapsedTime = 0f;
@@ -248,7 +250,7 @@ public class refineMenuManager : MonoBehaviour
         }
         else
         {
-            while (refiningItem != null && refiningItem.count >= Constants.baseResourceRefineRatio[refinableItem.name] && numberOfProcesses > 0)
+            while (refiningItem != null && refiningItem.count >= Constants.baseResourceRefineRatio[refinableItem.name] && numberOfProcesses > 0 && !OutputFull)
             {
                 finished = false;
                 float elapsedTime = 0f;
