@@ -100,7 +100,6 @@ namespace UnityEngine.InputSystem
     public class Mouse : InputDevice
     {
         internal Mouse(string displayName) : base(displayName) { position = new Vector2Control { device = this, name = "position" }; }
-        public static Mouse current { get; } = new Mouse("Mouse");
         public Vector2Control position { get; }
     }
 }
