@@ -70,7 +70,7 @@ namespace Example
 
         static string Text(GameObject go) => go.GetComponentInChildren<TMP_Text>()?.text ?? go.GetComponentInChildren<Text>()?.text;
         static bool Named(GameObject go, string label) => go.name == label || go.name == label + "(Clone)";
-        static bool InRow(Component c, string row) => row == null || c.transform.parent != null && c.transform.parent.GetComponentsInChildren<TMP_Text>().Any(t => t.text == row);
+        static bool InRow(Component c, string row) => row == null || c.transform.parent != null && c.transform.parent.Cast<Transform>().Any(t => t.GetComponent<TMP_Text>()?.text == row);
 
         public static Button FindButton(string label, string row = null, int index = 1) =>
             Object.FindObjectsOfType<Button>().Where(b => (Text(b.gameObject) == label || Named(b.gameObject, label)) && InRow(b, row)).Skip(index - 1).FirstOrDefault();

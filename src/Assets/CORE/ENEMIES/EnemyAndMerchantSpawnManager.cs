@@ -46,20 +46,20 @@ public class EnemyAndMerchantSpawnManager : MonoBehaviour
         StartCoroutine(SpawnShipsCouroutine());
         StartCoroutine(WaitForTimeOut());
 
-        UpdateDificulty();
+        StartCoroutine(UpdateDificulty());
     }
     
-    async void UpdateDificulty()
+    IEnumerator UpdateDificulty()
     {
         while (Application.isPlaying)
         {
-            elapsedTime += Time.deltaTime;
+            elapsedTime += 1;
 
             enemyDamage = Mathf.RoundToInt(damageIncreaseRate * elapsedTime) + enemyBaseDamage;
             enemyHP =  Mathf.RoundToInt(HPIncreaseRate * elapsedTime) + enemyBaseHP;
             enemyCount = Mathf.RoundToInt(enemyCountIncreaseRate * elapsedTime) + enemyBaseCount;
             
-            await Task.Delay(1000);
+            yield return new WaitForSeconds(1);
         }
     }
 

@@ -561,6 +561,7 @@ public class EnemyManager : MonoBehaviour, IEntity
                         // ...the enemy will directo to that building and the state will become "Destroying"
                         destroyDirection = objects[i].gameObject.transform.position;
                         currentState = Constants.EnemyState.Detroying;
+                        reachedPoint = false;
                     }
                 }
             }

@@ -72,7 +72,7 @@ public class SellingOfferManager : MonoBehaviour
     {
         if (amount > 0)
         {
-            player.money += price;
+            player.money += amount * baseItemPrice;
             tradingMenuManager.changeMoneyValue();
             inventoryManager.RemoveItemRecursive(item, amount, 0);
             resetButtonEnable();
