@@ -2,6 +2,7 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Play;
 
@@ -119,5 +120,25 @@ public class Rules
         Game.Frame();
         Assert.Equal(1, Count("Fiber"));
         Assert.False(game);
+    }
+
+    // a native hit by an archer (a scout) stands off and turns to face it; hit by a swordsman it charges
+    [Theory]
+    [InlineData(Constants.EnemyType.Ranged, 0, 0.5f)]
+    [InlineData(Constants.EnemyType.Melee, 3, 5)]
+    public void Natives_StandOffFromScouts(Constants.EnemyType type, float minMoved, float maxMoved)
+    {
+        NewGame();
+        NativeManager native = Find<NativeManager>();
+        GameObject enemy = Object.Instantiate(Example.Assets.Prefab("Enemy"));
+        EnemyManager manager = enemy.GetComponent<EnemyManager>();
+        manager.enemyType = type;
+        manager.maxHP = 100;
+        manager.positionToSpawn = native.transform.position + new Vector3(15, 0, 0);
+        Game.Frame();
+        Vector3 before = native.transform.position;
+        native.takeDamage(5, enemy);
+        Game.Wait(0.5f);
+        Assert.InRange(Vector3.Distance(before, native.transform.position), minMoved, maxMoved);
     }
 }
