@@ -37,8 +37,8 @@ public class Jobs
     [Fact]
     public void NewIsland_StandsOnItsZones()
     {
-        Vector3 center = Constants.centerPoint; // the zones are read before the native zone moves it
         NewGame();
+        Vector3 center = centerPoint; // the zones are read before the native zone moves it
         ProceduralGenerator generator = Find<ProceduralGenerator>();
         Assert.Equal(Constants.numberOfTrees, generator.Trees.Count);
         Assert.Equal(Constants.numberOfBoulders, generator.Boulders.Count);
