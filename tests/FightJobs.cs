@@ -8,25 +8,13 @@ using static Play;
 // Jobs 3, 8, 9, 17-20 of shared/jobs.md, played from the start.
 public class FightJobs
 {
-    static void Armed(params (string item, string slot)[] gear)
-    {
-        OpenInventory();
-        foreach ((string item, string slot) in gear)
-        {
-            Give(item, 1);
-            Game.Frame();
-            DragItem(item, slot);
-        }
-        Game.Perform("Inventory");
-    }
-
     [Fact]
     public void Fight_SwordBowShieldHeal()
     {
         NewGame();
         Give("Arrow", 10);
         Give("Potion", 1);
-        Armed(("WoodenSword", "melee"), ("Bow", "range"), ("WoodenShield", "shield"));
+        Equip(("WoodenSword", "melee"), ("Bow", "range"), ("WoodenShield", "shield"));
         NativeManager native = Find<NativeManager>();
         WalkTo(() => native.transform.position);
 
@@ -74,7 +62,7 @@ public class FightJobs
         NewGame();
         Give("Wood", 7);
         ThePlayer.money = 40;
-        Armed(("WoodenSword", "melee"), ("ClothArmor", "armor"));
+        Equip(("WoodenSword", "melee"), ("ClothArmor", "armor"));
         NativeManager native = Find<NativeManager>();
         WalkTo(() => native.transform.position);
         Game.Perform("Attack");
@@ -128,7 +116,7 @@ public class FightJobs
         Give("IronSpear", 1);
         OpenInventory();
         All<InventoryItem>().Single(i => i.item.name == "IronSpear").ItemDurability = 40;
-        Armed(("IronSword", "melee"));
+        Equip(("IronSword", "melee"));
         ThePlayer.money = 25;
         ThePlayer.HP = 70;
         Vector3 position = ThePlayer.transform.position;
@@ -268,7 +256,7 @@ public class FightJobs
         NewGame();
         AudioSource[] sources = Find<AudioManager>().GetComponentsInChildren<AudioSource>();
         Give("Arrow", 5);
-        Armed(("WoodenSword", "melee"), ("Bow", "range"));
+        Equip(("WoodenSword", "melee"), ("Bow", "range"));
         NativeManager native = Find<NativeManager>();
         WalkTo(() => native.transform.position);
         Assert.DoesNotContain(sources, s => s.isPlaying);

@@ -80,6 +80,19 @@ static class Play
         Game.Frame();
     }
 
+    // gives the gear and drags it from the inventory onto its equip slots, then closes the inventory
+    public static void Equip(params (string item, string slot)[] gear)
+    {
+        OpenInventory();
+        foreach ((string item, string slot) in gear)
+        {
+            Give(item, 1);
+            Game.Frame();
+            DragItem(item, slot);
+        }
+        Game.Perform("Inventory");
+    }
+
     public static void OpenInventory()
     {
         if (!Inventory.inventoryVisible) Game.Perform("Inventory");

@@ -21,20 +21,6 @@ public class WorldJobs
         Game.Frame();
     }
 
-    // gives the gear and drags it from the inventory onto its equip slot
-    static void Equip(params (string item, string slot)[] gear)
-    {
-        OpenInventory();
-        foreach ((string item, string slot) in gear)
-        {
-            Give(item, 1);
-            Game.Frame();
-            Assert.True(Game.Drag(All<InventoryItem>().First(i => i.item.name == item && i.transform.parent.GetComponent<InventorySlot>()).gameObject, Game.Slot(slot)));
-            Game.Frame();
-        }
-        Game.Perform("Inventory");
-    }
-
     // walks after the target with the Move action for a while (or until at its side), stopping at its side
     static void Chase(Component target, float seconds, bool untilNear = false)
     {
