@@ -142,10 +142,10 @@ namespace Example
                 s.Append($"HP {player.HP:0} | money {player.money} | at {player.transform.position} | gathering {player.gatheringSkillLevel} | crafting {player.craftingSkillLevel}\n");
             foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null)) Describe(canvas.transform, 0, s);
             if (!player) return s.ToString();
-            s.Append("nearby:");
+            s.Append("around (the nearest of each kind):");
             foreach (Transform t in Object.FindObjectsOfType<Transform>()
                          .Where(t => t.parent == null && t.GetComponent<Collider>() && t != player.transform && !t.GetComponent<EnemyAndMerchantSpawnManager>() && !t.GetComponent<Terrain>())
-                         .OrderBy(t => Vector3.Distance(t.position, player.transform.position)).Take(8))
+                         .OrderBy(t => Vector3.Distance(t.position, player.transform.position)).GroupBy(t => t.name).Select(g => g.First()))
             {
                 BaseResourceSpawnPointManager spot = t.GetComponent<BaseResourceSpawnPointManager>();
                 string state = spot ? spot.elapsedTime >= Constants.WoodWaitTime ? " ripe" : " regrowing" : "";
