@@ -169,7 +169,7 @@ namespace Example
             if (t.GetComponent<Slider>()) line += ": " + t.GetComponent<Slider>().value.ToString("0.00", CultureInfo.InvariantCulture);
             if (t.GetComponent<Image>()?.sprite) line += " <" + t.GetComponent<Image>().sprite.name + ">";
             if (t is RectTransform r && depth > 1 && r.anchoredPosition != Vector2.zero) line += " @" + r.anchoredPosition;
-            if (t.GetComponent<SquareHide>()) line += " rotated " + t.rotation.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture);
+            if (t.GetComponent<SquareHide>() is SquareHide piece) line += " <" + piece.shapeImage.sprite?.name + "> rotated " + t.rotation.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture);
             s.Append(new string(' ', depth * 2)).Append(line).Append('\n');
             if (t.GetComponent<Button>() || item) return;
             foreach (Transform child in t) Describe(child, depth + 1, s);
