@@ -141,4 +141,20 @@ public class Rules
         Game.Wait(0.5f);
         Assert.InRange(Vector3.Distance(before, native.transform.position), minMoved, maxMoved);
     }
+
+    // an archer closes to bow range, aims and its arrow hurts the player
+    [Fact]
+    public void EnemyArcher_ArrowHurtsThePlayer()
+    {
+        NewGame();
+        WalkTo(new Vector3(60, 0, 30)); // on flat ground, out of reach of the buildings an enemy would go for
+        EnemyManager archer = Object.Instantiate(Example.Assets.Prefab("Enemy")).GetComponent<EnemyManager>();
+        archer.enemyType = Constants.EnemyType.Ranged;
+        archer.maxHP = 100;
+        archer.enemyDamage = 16;
+        archer.positionToSpawn = ThePlayer.transform.position + new Vector3(0, 0, 15);
+        Assert.True(Until(() => Find<ArrowManager>(), 20));
+        Assert.True(Until(() => ThePlayer.HP == 84, 2));
+        Assert.False(Find<ArrowManager>());
+    }
 }
