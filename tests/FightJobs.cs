@@ -87,9 +87,7 @@ public class FightJobs
         Assert.Equal(0, player.money);
         Assert.Same(player.transform, Find<CameraController>().player);
 
-        WalkTo(corpse.transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(corpse.transform.position);
         Assert.Equal(7, Count("Wood"));
         Assert.Equal(40, player.money);
         Assert.Equal("WoodenSword", player.equippedMeleeWeapon.name);
@@ -173,9 +171,7 @@ public class FightJobs
         // notifications stack, newest first, and vanish after 15 s
         foreach (ConstructionSite site in All<ConstructionSite>().Where(s => s.buildingType <= Constants.BuildingType.Stonecutter))
         {
-            WalkTo(site.transform.position);
-            Game.Perform("Interact");
-            Game.Frame();
+            Visit(site.transform.position);
         }
         Assert.Equal(2, Notes.Length);
         Assert.Equal("This Construction site needs: 10 Stone, 5 Iron", Notes[0]);

@@ -18,12 +18,7 @@ public class ItemJobs
     static bool Under(string parent, string child) => GameObject.Find(parent).transform.Cast<Transform>().Any(t => t.name == child);
 
     // walks into the trigger of what stands at (x, z) and presses Interact there
-    static void Visit(float x, float z)
-    {
-        WalkTo(new Vector3(x, 0, z));
-        Game.Perform("Interact");
-        Game.Frame();
-    }
+    static void Visit(float x, float z) => Play.Visit(new Vector3(x, 0, z));
 
     static void Craft(string recipe, int times = 1)
     {

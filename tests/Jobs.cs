@@ -107,9 +107,7 @@ public class Jobs
     {
         NewGame();
         GameObject bush = Nearest(g => g.name == "HerbResourceSpawnPoint(Clone)");
-        WalkTo(bush.transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(bush.transform.position);
         Assert.Equal(1, Count("Herb"));
         Assert.True(Noted("Gathered 1 Herb"));
         Assert.Equal(0.5f, ThePlayer.gatheringSkillValue);
@@ -123,9 +121,7 @@ public class Jobs
         Assert.False(bar.gameObject.activeSelf);
 
         GameObject tree = Nearest(g => g.name == "WoodResourceSpawnPoint(Clone)");
-        WalkTo(tree.transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(tree.transform.position);
         RectTransform polygon = (RectTransform)GameObject.Find("WoodMiniGame(Clone)").transform.Find("Polygon");
         Assert.True(ThePlayer.playsMinigame);
         Game.Perform("MiniGame");

@@ -69,6 +69,14 @@ static class Play
         Game.Frame();
     }
 
+    // walks to the point and presses Interact there
+    public static void Visit(Vector3 at)
+    {
+        WalkTo(at);
+        Game.Perform("Interact");
+        Game.Frame();
+    }
+
     public static GameObject Nearest(Func<GameObject, bool> which) =>
         All<Transform>().Select(t => t.gameObject).Where(which).OrderBy(g => Vector3.Distance(g.transform.position, ThePlayer.transform.position)).FirstOrDefault();
 

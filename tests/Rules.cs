@@ -43,9 +43,7 @@ public class Rules
 
     static Transform OpenMiniGame(string spawnPoint, string game)
     {
-        WalkTo(Nearest(g => g.name == spawnPoint).transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(Nearest(g => g.name == spawnPoint).transform.position);
         return GameObject.Find(game).transform;
     }
 

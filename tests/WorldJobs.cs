@@ -16,9 +16,7 @@ public class WorldJobs
     {
         Game.Wait(400);
         Assert.True(Until(() => Find<MerchantManager>(), 30));
-        WalkTo(Find<MerchantManager>().transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(Find<MerchantManager>().transform.position);
     }
 
     // walks after the target with the Move action for a while (or until at its side), stopping at its side
@@ -161,9 +159,7 @@ public class WorldJobs
         Give("Iron", 5);
         Give("Potion", 5);
         GameObject site = GameObject.Find("Sawmill construction site");
-        WalkTo(site.transform.position);
-        Game.Perform("Interact");
-        Game.Frame();
+        Visit(site.transform.position);
         Assert.False(site.activeSelf);
         Equip(("IronSword", "melee"), ("IronArmor", "armor"), ("IronShield", "shield"));
 
