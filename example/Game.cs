@@ -147,8 +147,8 @@ namespace Example
                          .Where(t => t.parent == null && t.GetComponent<Collider>() && t != player.transform && !t.GetComponent<EnemyAndMerchantSpawnManager>() && !t.GetComponent<Terrain>())
                          .OrderBy(t => Vector3.Distance(t.position, player.transform.position)).GroupBy(t => t.name).Select(g => g.First()))
             {
-                BaseResourceSpawnPointManager spot = t.GetComponent<BaseResourceSpawnPointManager>();
-                string state = spot ? spot.elapsedTime >= Constants.WoodWaitTime ? " ripe" : " regrowing" : "";
+                Slider bar = t.GetComponentsInChildren<Slider>().FirstOrDefault(b => b.gameObject.activeInHierarchy); // its world bar: HP, regrow or refine
+                string state = bar ? " bar " + bar.value.ToString("0.00", CultureInfo.InvariantCulture) : "";
                 s.Append($" {t.name} {t.position} {Vector3.Distance(t.position, player.transform.position):0.0}m{state};");
             }
             return s.Append('\n').ToString();

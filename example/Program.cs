@@ -41,9 +41,15 @@ namespace Example
                 case "left": case "west": return new Vector2(-1, 0);
                 case "right": case "east": return new Vector2(1, 0);
             }
-            string[] xy = s.Split(',');
-            Vector2 v = new Vector2(Number(xy[0]), Number(xy[1]));
+            Vector2 v = Point(s);
             return v.magnitude > 1 ? v.normalized : v; // as a stick or a key composite delivers it
+        }
+
+        // x,y as it is: the mouse position in pixels
+        static Vector2 Point(string s)
+        {
+            string[] xy = s.Split(',');
+            return new Vector2(Number(xy[0]), Number(xy[1]));
         }
 
         // one line, one input; false when the line means nothing here
@@ -67,7 +73,7 @@ namespace Example
                     return at >= 0 ? Game.Click(rest.Substring(0, at), rest.Substring(at + 2)) : Game.Click(rest);
             }
             if (!Assets.actions.ContainsKey(words[0])) return false;
-            Vector2? value = words.Skip(1).Where(w => w.Contains(',')).Select(Vector).Cast<Vector2?>().FirstOrDefault();
+            Vector2? value = words.Skip(1).Where(w => w.Contains(',')).Select(w => words[0] == "Move" ? Vector(w) : Point(w)).Cast<Vector2?>().FirstOrDefault();
             Game.Perform(words[0], words.Contains("gamepad"), value);
             return true;
         }

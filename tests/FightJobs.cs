@@ -123,7 +123,7 @@ public class FightJobs
         Game.Perform("Pause");
         Game.Frame();
         Assert.True(Game.Click("Main Menu"));
-        Game.Wait(0.1f);
+        Game.Frame();
         Assert.Equal(0, EngineHost.activeScene);
         Assert.True(Game.Click("Play"));
         Game.Wait(3);

@@ -163,10 +163,16 @@ public class ItemJobs
         Assert.Equal("0:01", GameObject.Find("Progress").transform.Find("Timer").GetComponent<TMP_Text>().text);
         Assert.Equal("0:01", buildingBar.transform.parent.GetComponentInChildren<TMP_Text>().text);
 
+        // refining goes on with the menu closed and the player away
+        Game.Perform("Interact");
+        WalkTo(new Vector3(42, 0, 60));
+        Assert.Null(GameObject.Find("Progress"));
         Game.Wait(3.7f);
-        Assert.Equal("Fiber x1", In("input"));
-        Assert.Equal("Cloth x2", In("output"));
         Assert.True(Under("MainCanvas", "RefineIcon(Clone)"));
+        Visit(12, 60);
+        Assert.Equal("Fiber x1", In("input"));
+        Assert.True(Game.ItemIn("input").canBeDragged);
+        Assert.Equal("Cloth x2", In("output"));
         Drag("output", "1");
         Assert.Equal(2, Count("Cloth"));
     }

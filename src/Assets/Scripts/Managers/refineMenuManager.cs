@@ -102,7 +102,7 @@ public class refineMenuManager : MonoBehaviour
                 {
                     if (item.count >= neededBaseResourceCount && outputItemObject.count + 1 <= Constants.maxItemCount)
                     {
-                        StartCoroutine(SpawnResourcesCoroutine());
+                        hUDManager.StartCoroutine(SpawnResourcesCoroutine());
                     }
                     else
                     {
@@ -111,7 +111,7 @@ public class refineMenuManager : MonoBehaviour
                 }
                 else if (!outputItemObject && item.count >= neededBaseResourceCount)
                 {
-                    StartCoroutine(SpawnResourcesCoroutine());
+                    hUDManager.StartCoroutine(SpawnResourcesCoroutine());
                 }
                 else
                 {
@@ -128,7 +128,7 @@ public class refineMenuManager : MonoBehaviour
                         {
                             RequiredResource.canBeDragged = false;
                             refiningItem.canBeDragged = false;
-                            StartCoroutine(SpawnResourcesCoroutine());
+                            hUDManager.StartCoroutine(SpawnResourcesCoroutine());
                         }
                         else
                         {
@@ -140,7 +140,7 @@ public class refineMenuManager : MonoBehaviour
                     {
                         RequiredResource.canBeDragged = false;
                         refiningItem.canBeDragged = false;
-                        StartCoroutine(SpawnResourcesCoroutine());
+                        hUDManager.StartCoroutine(SpawnResourcesCoroutine());
                     }
                     else
                     {
