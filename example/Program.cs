@@ -22,7 +22,7 @@ namespace Example
                 {
                     if (!Run(line)) Console.WriteLine("? " + line);
                 }
-                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+                catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e is ArgumentException)
                 {
                     Console.WriteLine("? " + line + " (" + e.Message + ")");
                 }

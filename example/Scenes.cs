@@ -71,8 +71,8 @@ namespace Example
         {
             GameObject go = Obj(name, null, typeof(Terrain));
             go.transform.position = origin;
-            TerrainData data = new TerrainData { size = size, name = name };
             int res = island ? 129 : 2, maps = island ? 128 : 1;
+            TerrainData data = new TerrainData { heightmapResolution = res, size = size, name = name }; // resolution first: in Unity it rescales the size
             float[,] heights = new float[res, res];
             float[,,] alphamaps = new float[maps, maps, 6];
             for (int j = 0; j < res; j++)
@@ -81,7 +81,6 @@ namespace Example
             for (int j = 0; j < maps; j++)
                 for (int i = 0; i < maps; i++)
                     alphamaps[j, i, island ? Texture(origin.x + size.x * (i + 0.5f) / maps, origin.z + size.z * (j + 0.5f) / maps) : 2] = 1;
-            data.heightmapResolution = res;
             data.SetHeights(0, 0, heights);
             data.SetAlphamaps(0, 0, alphamaps);
             Terrain terrain = go.GetComponent<Terrain>();

@@ -87,9 +87,10 @@ public class FightJobs
         Assert.Equal(0, player.money);
         Assert.Same(player.transform, Find<CameraController>().player);
 
+        player.money = 15; // earned since the respawn
         Visit(corpse.transform.position);
         Assert.Equal(7, Count("Wood"));
-        Assert.Equal(40, player.money);
+        Assert.Equal(55, player.money);
         Assert.Equal("WoodenSword", player.equippedMeleeWeapon.name);
         Assert.Equal("ClothArmor", player.equippedArmor.name);
         Assert.False(corpse);
@@ -167,6 +168,10 @@ public class FightJobs
         Assert.False(scheme.activeSelf);
         Game.Perform("HideControlScheme");
         Assert.True(scheme.activeSelf);
+
+        // the player's world canvas (its HP bar) turns its face to the camera
+        Transform bar = ThePlayer.transform.Find("PlayerCanvas");
+        Assert.True(Vector3.Dot(bar.forward, bar.position - Find<Camera>().transform.position) > 0);
 
         // notifications stack, newest first, and vanish after 15 s
         foreach (ConstructionSite site in All<ConstructionSite>().Where(s => s.buildingType <= Constants.BuildingType.Stonecutter))

@@ -191,6 +191,21 @@ public class ItemJobs
         Assert.Equal(slots, Slots(3));
     }
 
+    // slot 1 left empty before a stack of 25 in slot 20, every slot between taken: 10 more fill the stack, 5 go to slot 1
+    [Fact]
+    public void Stacks_OverflowFindsAnEmptySlotBeforeTheStack()
+    {
+        NewGame();
+        Give("Wood", 25);
+        Give("WoodenSword", 18);
+        OpenInventory();
+        Drag("1", "20");
+        Give("Wood", 10);
+        Assert.Equal("Wood x5", In("1"));
+        Assert.Equal("Wood x30", In("20"));
+        Assert.Equal(35, Count("Wood"));
+    }
+
     [Fact]
     public void Stacks_NonStackableItemsTakeASlotEachAndSwap()
     {
@@ -244,6 +259,16 @@ public class ItemJobs
         Game.Hover(Game.ItemIn("1"));
         Game.Frame();
         Assert.Contains("Durability: 50", Tooltip);
+
+        // closed while pointed at, the item is no longer hovered when the inventory opens again
+        Game.Perform("Inventory");
+        OpenInventory();
+        Game.Perform("Decompose");
+        Game.Frame();
+        Assert.Equal(1, Count("WoodenSword"));
+
+        Game.Hover(Game.ItemIn("1"));
+        Game.Frame();
         Game.Perform("Decompose");
         Game.Frame();
         Assert.Equal(0, Count("WoodenSword"));
@@ -354,6 +379,32 @@ public class ItemJobs
         Game.Wait(40);
         Assert.Equal("Cloth x30", In("output"));
         Assert.Equal("Fiber x4", In("input"));
+    }
+
+    // the weaving machine's crafting and refine menus and the inventory each keep a place of their own, whichever are open
+    [Fact]
+    public void Menus_CraftingRefineAndInventoryKeepTheirPlaces()
+    {
+        NewGame();
+        Transform canvas = GameObject.Find("MainCanvas").transform;
+        Vector2 At(string menu) => ((RectTransform)canvas.Find(menu)).anchoredPosition;
+        Visit(12, 60);
+        Assert.Equal(new Vector2(600, 0), At("CraftingMenu(Clone)"));
+        Assert.Equal(new Vector2(-500, 0), At("RefineMenu(Clone)"));
+        Game.Perform("Interact");
+        OpenInventory();
+        Game.Perform("Interact");
+        Game.Frame();
+        Assert.Equal(new Vector2(500, 220), At("Inventory"));
+        Assert.Equal(new Vector2(-121, 221), At("CraftingMenu(Clone)"));
+        Assert.Equal(new Vector2(0, -266), At("RefineMenu(Clone)"));
+
+        // closing them, the crafting menu first: the refine menu moves beside the inventory, then the inventory to the centre
+        Game.Perform("Interact");
+        Game.Frame();
+        Assert.Equal(new Vector2(-121, 221), At("CraftingMenu(Clone)"));
+        Assert.Equal(new Vector2(-500, 0), At("RefineMenu(Clone)"));
+        Assert.Equal(new Vector2(0, 0), At("Inventory"));
     }
 
     [Fact]

@@ -38,7 +38,7 @@ public class Jobs
     public void NewIsland_StandsOnItsZones()
     {
         NewGame();
-        Vector3 center = centerPoint; // the zones are read before the native zone moves it
+        Vector3 center = centerPoint;
         ProceduralGenerator generator = Find<ProceduralGenerator>();
         Assert.Equal(Constants.numberOfTrees, generator.Trees.Count);
         Assert.Equal(Constants.numberOfBoulders, generator.Boulders.Count);

@@ -19,12 +19,11 @@ static class Play
         Constants.path2 = Path.Combine(dir, "saveIslandData.json");
     }
 
-    // the statics the game moves as it plays (natives and ships do), as a fresh start of the program has them
+    // the island's centres as a fresh start of the program has them; ships move the height of the second
     public static readonly Vector3 centerPoint = Constants.centerPoint, islandCenter = Constants.IslandCenterCoord;
 
     public static void NewGame(int seed = 7)
     {
-        Constants.centerPoint = centerPoint;
         Constants.IslandCenterCoord = islandCenter;
         UnityEngine.Random.InitState(seed);
         Game.Start();

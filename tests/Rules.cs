@@ -69,6 +69,23 @@ public class Rules
         Assert.Equal(3, game.Cast<Transform>().Count(t => t.name == "Crack(Clone)"));
     }
 
+    // a glancing blow, the hammer (radius 50) only partly over the chisel (radius 30), cracks it by the share it covers
+    [Fact]
+    public void StoneMiniGame_GlancingBlowCracksByTheOverlap()
+    {
+        NewGame();
+        Transform game = OpenMiniGame("StoneResourceSpawnPoint(Clone)", "StoneMiniGame(Clone)");
+        Transform hammer = game.Find("Hammer");
+        Vector2 chisel = At(game.Find("Chisel(Clone)"));
+        Game.Perform("Point", false, chisel + new Vector2(960, 540));
+        Assert.True(Until(() => Vector2.Distance(At(hammer), chisel) is > 67 and < 78, 5));
+        float d = Vector2.Distance(At(hammer), chisel), a = (50 * 50 - 30 * 30 + d * d) / (2 * d);
+        float lens = 50 * 50 * Mathf.Acos(a / 50) + 30 * 30 * Mathf.Acos((d - a) / 30) - d * Mathf.Sqrt(50 * 50 - a * a);
+        Game.Perform("MiniGame");
+        Game.Frame();
+        Assert.Equal(132f / 3 * lens / (Mathf.PI * 30 * 30), ((RectTransform)game.Find("Crack(Clone)")).sizeDelta.y, 2);
+    }
+
     [Fact]
     public void MiningMiniGame_MissResets_ThreeOresWin()
     {

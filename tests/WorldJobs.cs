@@ -149,6 +149,15 @@ public class WorldJobs
         Game.Frame();
         Assert.Equal(79 + 12, ThePlayer.money);
         Assert.Equal(6, Count("Wood"));
+
+        // after his stay the merchant is gone and the ship turns round, upright, and sails off
+        Transform ship = Find<MerchantShipManager>().transform;
+        Game.Wait(300);
+        Assert.Null(Find<MerchantManager>());
+        Assert.True((ship.rotation * Vector3.up).y > 0.99f);
+        float away = Vector3.Distance(ship.position, Constants.IslandCenterCoord);
+        Game.Wait(1);
+        Assert.True(Vector3.Distance(ship.position, Constants.IslandCenterCoord) > away);
     }
 
     [Fact]
@@ -319,10 +328,13 @@ public class WorldJobs
         Game.Frame();
         Assert.Equal(12, ThePlayer.money);
 
-        // back to the Sell tab: the sold-out row now offers Stone, its amount field still reads 2
+        // back to the Sell tab: the sold-out row now offers Stone, starting again at 1 Stone for its price
         Assert.True(Game.Click("Buy"));
         Assert.True(Game.Click("Sell"));
         Game.Frame();
+        Assert.Equal("4", Price<SellingOfferManager>("Stone"));
+        Assert.True(Game.Click("+", "Stone"));
+        Assert.Equal("8", Price<SellingOfferManager>("Stone"));
         Assert.True(Game.Click("Sell", "Stone"));
         Game.Frame();
         Assert.Equal(1, Count("Stone"));

@@ -101,8 +101,6 @@ public class EquipSlot : MonoBehaviour, IDropHandler
                 if (usableItem.usableItemType == itemType)
                 {
                     Transform oldParent = draggedInvItem.dragParent;
-                    draggedInvItem.dragParent = transform; // make the equip slot dragged item's new parent
-                    otherInvItem.transform.SetParent(oldParent);
                     Player player = GameObject.FindObjectOfType<Player>();
                     if (player && usableItem.usableItemType == itemType)
                     {
@@ -111,7 +109,8 @@ public class EquipSlot : MonoBehaviour, IDropHandler
                         if (check)
                         {
                             phantomImageGameObject.SetActive(false); // disable phantom image because the item that is equipper is supposed to be displayed in the slot
-                            draggedInvItem.dragParent = transform;
+                            draggedInvItem.dragParent = transform; // make the equip slot dragged item's new parent
+                            otherInvItem.transform.SetParent(oldParent);
                         }
                     }
                 }

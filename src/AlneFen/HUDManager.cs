@@ -129,12 +129,12 @@ public class HUDManager : MonoBehaviour
 
         while (icon != null)
         {
-            Vector2 viewportPosition = mainCamera.WorldToViewportPoint(position); // get the position of the object in viewport and screen relative to the camera
+            Vector3 viewportPosition = mainCamera.WorldToViewportPoint(position); // get the position of the object in viewport and screen relative to the camera
             var width = mainCavasRectTransform.sizeDelta.x;
             var height = mainCavasRectTransform.sizeDelta.y;
             Vector2 iconPosition = new Vector2(viewportPosition.x * width - width / 2, viewportPosition.y * height - height / 2);
 
-            if (iconPosition.x <= width / 2 && iconPosition.x >= -width / 2 && iconPosition.y <= height / 2 && iconPosition.y >= -height / 2) // if the position is displayable in the screen, display it and start the destroy coroutine
+            if (viewportPosition.z > 0 && iconPosition.x <= width / 2 && iconPosition.x >= -width / 2 && iconPosition.y <= height / 2 && iconPosition.y >= -height / 2) // if the position is displayable in the screen, display it and start the destroy coroutine
             {
                 iconRect.anchoredPosition = iconPosition;
                 if (!destroying) // prevent multiple instances of the icon

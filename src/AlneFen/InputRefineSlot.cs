@@ -13,13 +13,13 @@ public class InputRefineSlot : MonoBehaviour, IDropHandler
         if (transform.childCount == 0) // if there is no object in the slot
         {
             InventoryItem invItem = eventData.pointerDrag.GetComponent<InventoryItem>();
-            invItem.dragParent = transform;
+            if (invItem) invItem.dragParent = transform;
             if (invItem && invItem.item == refineMenuManage.refinableItem) // if it is a refinable item start the refine
             {
                 invItem.canBeDragged = false;
                 StartRefine(invItem);
             }
-            else if (needFuel && (invItem.item.name == "Wood" || invItem.item.name == "Coal")) // else if it is a fuel item, start the refine
+            else if (needFuel && invItem && (invItem.item.name == "Wood" || invItem.item.name == "Coal")) // else if it is a fuel item, start the refine
             {
                 invItem.canBeDragged = false;
                 refineMenuManage.RequiredResource = invItem; // allow the refine to be subtracted
@@ -33,7 +33,7 @@ public class InputRefineSlot : MonoBehaviour, IDropHandler
         {
             InventoryItem draggedInvItem = eventData.pointerDrag.GetComponent<InventoryItem>(); // swap the items
             InventoryItem otherInvItem = this.gameObject.GetComponentInChildren<InventoryItem>();
-            if (otherInvItem)
+            if (otherInvItem && draggedInvItem)
             {
                 Transform oldParent = draggedInvItem.dragParent;
                 draggedInvItem.dragParent = transform;
@@ -46,7 +46,7 @@ public class InputRefineSlot : MonoBehaviour, IDropHandler
                 draggedInvItem.canBeDragged = false;
                 StartRefine(draggedInvItem);
             }
-            else if (needFuel) // else if it is a fuel item, start the refine
+            else if (needFuel && draggedInvItem) // else if it is a fuel item, start the refine
             {
                 if (draggedInvItem.item.name == "Wood" || draggedInvItem.item.name == "Coal")
                 {

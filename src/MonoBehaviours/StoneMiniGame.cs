@@ -186,7 +186,7 @@ public class StoneMiniGame : MonoBehaviour
 
         float a = (Mathf.Pow(r1, 2) - Mathf.Pow(r2, 2) + Mathf.Pow(distance, 2)) / (2 * distance);
         float s = (r1 + r2 + distance) / 2;
-        float intersectionArea = r1 * r1 * Mathf.Acos(a / r1) + r2 * r2 * Mathf.Acos((distance - a) / r2) - Mathf.Sqrt(s * (s - r1) * (s - r2) * (s - distance + a));
+        float intersectionArea = r1 * r1 * Mathf.Acos(a / r1) + r2 * r2 * Mathf.Acos((distance - a) / r2) - 2 * Mathf.Sqrt(s * (s - r1) * (s - r2) * (s - distance));
 
         // Calculate the area of the smaller circle
 

@@ -24,6 +24,7 @@ public class HideMiniGame : MonoBehaviour
 
     private int rows;
     private int cols;
+    private bool ending;
 
     public BaseResourceSpawnPointManager baseResourceSpawnPointManager;
 
@@ -127,7 +128,7 @@ public class HideMiniGame : MonoBehaviour
                     gridPieces[x, y].bottom = true;
                     gridPieces[x, y].top = true;
 
-                    RotateSquareWithoutInput(UnityEngine.Random.Range(0, 3), gridPieces[x, y].GetComponent<RectTransform>(), gridPieces[x, y]);
+                    RotateSquareWithoutInput(UnityEngine.Random.Range(0, 4), gridPieces[x, y].GetComponent<RectTransform>(), gridPieces[x, y]);
                 }
                 else
                 {
@@ -140,7 +141,7 @@ public class HideMiniGame : MonoBehaviour
                     gridPieces[x, y].shapeImage.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
                     gridPieces[x, y].shapeImage.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
 
-                    RotateSquareWithoutInput(UnityEngine.Random.Range(0, 3), gridPieces[x, y].GetComponent<RectTransform>(), gridPieces[x, y]);
+                    RotateSquareWithoutInput(UnityEngine.Random.Range(0, 4), gridPieces[x, y].GetComponent<RectTransform>(), gridPieces[x, y]);
                 }
             }
 
@@ -166,7 +167,7 @@ public class HideMiniGame : MonoBehaviour
                         gridPieces[i, j].bottom = true;
                         gridPieces[i, j].top = true;
 
-                        RotateSquareWithoutInput(UnityEngine.Random.Range(0, 3), gridPieces[i, j].GetComponent<RectTransform>(), gridPieces[i, j]);
+                        RotateSquareWithoutInput(UnityEngine.Random.Range(0, 4), gridPieces[i, j].GetComponent<RectTransform>(), gridPieces[i, j]);
                     } else if (pickedType == Constants.HideMiniGamePieceType.Turn) {
                         gridPieces[i, j].shapeImage.sprite = lshapeImage;
                         gridPieces[i, j].hideMiniGamePieceType = Constants.HideMiniGamePieceType.Turn;
@@ -178,7 +179,7 @@ public class HideMiniGame : MonoBehaviour
                         rectTransform.anchorMin = new Vector2(0, 1);
                         rectTransform.pivot = new Vector2(0, 1);
 
-                        RotateSquareWithoutInput(UnityEngine.Random.Range(0, 3), gridPieces[i, j].GetComponent<RectTransform>(), gridPieces[i, j]);
+                        RotateSquareWithoutInput(UnityEngine.Random.Range(0, 4), gridPieces[i, j].GetComponent<RectTransform>(), gridPieces[i, j]);
                     }
                 }
             }
@@ -453,6 +454,11 @@ public class HideMiniGame : MonoBehaviour
 
     private IEnumerator EndAnimation(SquareHide end)
     {
+        if (ending) // the goal is reached once, however many pieces lead to it
+        {
+            yield break;
+        }
+        ending = true;
         float transitionDuration = 1.5f;
 
         Color targetColor = Color.red;

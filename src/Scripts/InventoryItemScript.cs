@@ -295,6 +295,7 @@ public class InventoryItem : MonoBehaviour,
         {
             hoverImage.SetActive(false);
         }
+        hoverImageActive = false;
 
         decomposeButton.action.performed -= ManageDecomposing;
     }
@@ -328,12 +329,13 @@ public class InventoryItem : MonoBehaviour,
         else
         {
             //try to find it again
-            Image[] imagesInCanvas = FindObjectsOfType<Image>();
+            Image[] imagesInCanvas = FindObjectsOfType<Image>(true);
             for (int i = 0; i < imagesInCanvas.Length; i++)
             {
                 if (imagesInCanvas[i].gameObject.name == "HoverImage")
                 {
                     hoverImage = imagesInCanvas[i].gameObject;
+                    OnPointerEnter(eventData);
                     return;
                 }
             }

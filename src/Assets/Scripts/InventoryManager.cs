@@ -204,7 +204,7 @@ public class InventoryManager : MonoBehaviour
             if (UnityEngine.Random.Range(0, 100) <= 90)
             {
                 Item resource = resources[UnityEngine.Random.Range(0, resources.Count)];
-                int quantity = UnityEngine.Random.Range(0, Constants.maxItemCount);
+                int quantity = UnityEngine.Random.Range(1, Constants.maxItemCount);
                 AddItem(resource, quantity, 0, -1);
                 notificationmanager.Notify("Enemy dropeed " + quantity.ToString() + " " + resource.name);
             }
@@ -277,6 +277,7 @@ public class InventoryManager : MonoBehaviour
 
     private void OnDisable()
     {
+        playerInput.action.performed -= ManageInventoryWindow;
         playerInput.action.Disable();
     }
 
@@ -369,7 +370,7 @@ public class InventoryManager : MonoBehaviour
                 {
                     InventorySlot s = inventorySlots[j];
                     InventoryItem itemInSlot = s.GetComponentInChildren<InventoryItem>();
-                    if (itemInSlot != null && itemInSlot.item == i)
+                    if (itemInSlot != null && itemInSlot.item == i && itemInSlot.count < Constants.maxItemCount)
                     {
                         if (itemInSlot.count + amount <= Constants.maxItemCount)
                         {
@@ -384,7 +385,7 @@ public class InventoryManager : MonoBehaviour
                             {
                                 itemInSlot.count = Constants.maxItemCount;
                                 itemInSlot.RefreshCount();
-                                AddItem(i, newAmount, j + 1, durability);
+                                AddItem(i, newAmount, 0, durability);
                             }
                             return true;
                         }
@@ -416,7 +417,7 @@ public class InventoryManager : MonoBehaviour
                         PutItem(i, s, 1, durability);
                         AddItem(i, amount - 1, j + 1, durability);
                     }
-                    break;
+                    return true;
                 }
             }
             return false;

@@ -79,7 +79,7 @@ public class NativeManager : MonoBehaviour, IEntity
         currentState = Constants.NativeState.Roaming;
         // Preserveing original position due to the navmeshagent randomly changing it fot some reason
         transform.position = startPosition;
-        Constants.centerPoint = (ZoneTopRight + ZoneTopLeft + ZonebotLeft + ZonebotRight) / 4;
+        ZoneCenter = (ZoneTopRight + ZoneTopLeft + ZonebotLeft + ZonebotRight) / 4;
     }
 
     private void Update()
@@ -165,7 +165,7 @@ public class NativeManager : MonoBehaviour, IEntity
                 }
                 else
                 {
-                    moveNativeInDirection(Constants.centerPoint - transform.position);
+                    moveNativeInDirection(ZoneCenter - transform.position);
                 }
                 break;
         }
@@ -177,7 +177,7 @@ public class NativeManager : MonoBehaviour, IEntity
         canStartAttack = false;
         animator.SetBool("IsAttacking", true);
         yield return new WaitForSeconds(1.0f);
-        if (enemy != null && Vector3.Distance(transform.position, currentEnemy.transform.position) <= melleeRange)
+        if (enemy != null && currentEnemy && Vector3.Distance(transform.position, currentEnemy.transform.position) <= melleeRange)
         {
             audioManager.PlaySound(Constants.punchSounds[Random.Range(0, Constants.punchSounds.Count)]);
             enemy.takeDamage(nativeDamage, gameObject);

@@ -183,8 +183,8 @@ public class SaveManager : MonoBehaviour
                         NavMeshAgent agent = spawnPoint.GetComponent<NavMeshAgent>();
                         if (agent) {
                             NavMeshHit closestHit;
-                            NavMesh.SamplePosition(data.SpawnPointsLocation[i], out closestHit, Mathf.Infinity, navMeshSurface.layerMask);
-                            agent.Warp(closestHit.position);
+                            if (NavMesh.SamplePosition(data.SpawnPointsLocation[i], out closestHit, Mathf.Infinity, NavMesh.AllAreas))
+                                agent.Warp(closestHit.position);
                         }
                     } else {
                         spawnPoint.transform.position = data.SpawnPointsLocation[i];

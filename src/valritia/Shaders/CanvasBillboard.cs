@@ -17,7 +17,7 @@ public class CanvasBillboard : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        transform.LookAt(mainCamera.transform, Vector3.up);
+        transform.LookAt(2 * transform.position - mainCamera.transform.position, Vector3.up); // its back to the camera, so its face is seen
     }
     
 }

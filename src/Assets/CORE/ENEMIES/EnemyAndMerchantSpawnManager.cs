@@ -117,7 +117,8 @@ public class EnemyAndMerchantSpawnManager : MonoBehaviour
 
     private Terrain ChooseSection()
     {
-        List<Terrain> underRepresentedSections = Sections.FindAll(section => sectionSpawnCounts[section] < GetOverallSpawnCount());
+        float averageSpawnCount = (float)GetOverallSpawnCount() / Sections.Count;
+        List<Terrain> underRepresentedSections = Sections.FindAll(section => sectionSpawnCounts[section] < averageSpawnCount);
         if (underRepresentedSections.Count > 0)
         {
             return underRepresentedSections[Random.Range(0, underRepresentedSections.Count)];

@@ -186,7 +186,8 @@ public class Player:MonoBehaviour,IEntity
 
     void HandleHealPlayer(InputAction.CallbackContext context)
     {
-        StartCoroutine(HealAnimation());
+        if (!drinking)
+            StartCoroutine(HealAnimation());
     }
 
     IEnumerator HealAnimation()
@@ -542,7 +543,7 @@ public class Player:MonoBehaviour,IEntity
         while (elapsedTime < dashDuration)
         {
             Vector3 newPosition = Vector3.Lerp(startPosition, dashTarget, elapsedTime / dashDuration);
-            newPosition.y = -1;
+            newPosition.y = transform.position.y;
             _characterController.Move(newPosition - transform.position);
             elapsedTime += Time.deltaTime;
             yield return null;

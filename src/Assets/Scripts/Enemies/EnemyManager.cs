@@ -303,7 +303,7 @@ public class EnemyManager : MonoBehaviour, IEntity
                                     rotationAim += Time.deltaTime;
 
                                     //This make sure the enemy can turn around
-                                    rotationSpeed = Mathf.Clamp(rotationSpeed, 0.01f, 1f);
+                                    rotationAim = Mathf.Clamp(rotationAim, 0.01f, 1f);
                                 
                                     Quaternion angry = Quaternion.LookRotation(d);
 
@@ -548,6 +548,7 @@ public class EnemyManager : MonoBehaviour, IEntity
                         else
                         {
                             proceduralGenerator.Natives.Remove(proceduralGenerator.Natives[i]);
+                            i--;
                         }
                     }
                 }
@@ -556,10 +557,11 @@ public class EnemyManager : MonoBehaviour, IEntity
                 for (int i = 0; i < objects.Length; i++)
                 {
                     // If the building is within the detection distance...
-                    if (Vector3.Distance(objects[i].gameObject.transform.position, transform.position) <= detectionDistance)
+                    if (currentState != Constants.EnemyState.Attacking && Vector3.Distance(objects[i].gameObject.transform.position, transform.position) <= detectionDistance)
                     {
                         // ...the enemy will directo to that building and the state will become "Destroying"
                         destroyDirection = objects[i].gameObject.transform.position;
+                        buildingToDestroy = objects[i];
                         currentState = Constants.EnemyState.Detroying;
                         reachedPoint = false;
                     }
@@ -578,6 +580,12 @@ public class EnemyManager : MonoBehaviour, IEntity
                     targetIEntity = Player.GetComponent<IEntity>();
                     currentState = Constants.EnemyState.Attacking;
 
+                }
+                // ...otherwise, if the building is gone before the enemy reached it, search again...
+                else if (!buildingToDestroy)
+                {
+                    currentState = Constants.EnemyState.Searching;
+                    navMeshAgent.ResetPath();
                 }
                 // ...otherwise, we continue destroing the building...
                 else
@@ -601,6 +609,7 @@ public class EnemyManager : MonoBehaviour, IEntity
                         else
                         {
                             proceduralGenerator.Natives.Remove(proceduralGenerator.Natives[i]);
+                            i--;
                         }
                     }
                 }

@@ -174,10 +174,16 @@ public class TradingMenuManager : MonoBehaviour
                 {
                     sellingOffers[i].gameObject.SetActive(true);
                 }
+                bool refilled = sellingOffers[i].item != playerItems[i].Item1;
                 sellingOffers[i].itemName.text = playerItems[i].Item1.name;
                 sellingOffers[i].baseItemPrice = scriptableObjectsConstants.ItemPrices[playerItems[i].Item1];
                 sellingOffers[i].tradingMenuManager = this;
                 sellingOffers[i].item = playerItems[i].Item1;
+                if (refilled) // a row that offers another item now starts again at 1 of it, at its price
+                {
+                    sellingOffers[i].amountInputField.text = "";
+                    sellingOffers[i].amountInputField.text = "1";
+                }
             }
             else
             {

@@ -101,39 +101,39 @@ public class UIOverlapManager : MonoBehaviour
         else if (inventoryOpen && craftingMenuOpen && !refineMenuOpen && !tradingMenuOpen)
         {
             inventory.GetComponent<RectTransform>().anchoredPosition = new Vector2(500, 0);
-            if (gameObject)
-            {
-                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 0);
-            }
-            else if (lastCraftingMenu)
+            if (lastCraftingMenu)
             {
                 lastCraftingMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 0);
+            }
+            else if (gameObject)
+            {
+                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 0);
             }
 
         }
         else if (inventoryOpen && !craftingMenuOpen && refineMenuOpen && !tradingMenuOpen)
         {
             inventory.GetComponent<RectTransform>().anchoredPosition = new Vector2(500, 0);
-            if (gameObject)
-            {
-                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-500, 0);
-            }
-            else if (lastRefineMenu)
+            if (lastRefineMenu)
             {
                 lastRefineMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(-500, 0);
+            }
+            else if (gameObject)
+            {
+                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-500, 0);
             }
 
         }
         else if (inventoryOpen && craftingMenuOpen && refineMenuOpen && !tradingMenuOpen)
         {
             inventory.GetComponent<RectTransform>().anchoredPosition = new Vector2(500, 220);
-            if (gameObject)
-            {
-                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 221);
-            }
-            else if (lastCraftingMenu)
+            if (lastCraftingMenu)
             {
                 lastCraftingMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 221);
+            }
+            else if (gameObject)
+            {
+                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-121, 221);
             }
 
             if (lastRefineMenu)
@@ -148,13 +148,13 @@ public class UIOverlapManager : MonoBehaviour
         }
         else if (!inventoryOpen && craftingMenuOpen && refineMenuOpen && !tradingMenuOpen)
         {
-            if (gameObject)
-            {
-                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(600, 0);
-            }
-            else if (lastCraftingMenu)
+            if (lastCraftingMenu)
             {
                 lastCraftingMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(600, 0);
+            }
+            else if (gameObject)
+            {
+                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(600, 0);
             }
 
             if (lastRefineMenu)

@@ -73,7 +73,7 @@ public class MerchantShipManager : MonoBehaviour
         yield return new WaitForSeconds(300);
         Destroy(merchant.gameObject);
         direction = spawnLocation;
-        transform.Rotate(180, 0, 0);
+        transform.Rotate(0, 180, 0);
         // Anchor off
         rigidbod.isKinematic = false;
         moving = true;

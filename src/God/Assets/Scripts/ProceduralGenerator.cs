@@ -515,6 +515,7 @@ public class ProceduralGenerator : MonoBehaviour
                 }
             }
         }
+        Destroy(noiseTexture);
     }
 
     private void SpawnSpawnPoint(SpawnPoint spawnPoint, int count)
@@ -663,6 +664,7 @@ public class ProceduralGenerator : MonoBehaviour
         int foundTextureIndex = GetTextureIndexAtPosition(position.x, position.z);
         while (foundTextureIndex != 2 || foundValidSpot)
         {
+            foundValidSpot = true;
             position += direction * step;
             if (position.x >= terrainMaxX || position.x <= terrainMinX ||
                 position.z >= terrainMaxZ || position.z <= terrainMinZ)
@@ -691,6 +693,7 @@ public class ProceduralGenerator : MonoBehaviour
         int foundTextureIndex = GetTextureIndexAtPosition(randomX, randomZ);
         while (foundTextureIndex != zone.textureIndex || foundValidSpot)
         {
+            foundValidSpot = true;
             randomZ = Random.Range(zone.minZ, zone.maxZ);
             randomX = Random.Range(zone.minX, zone.maxX);
             foundTextureIndex = GetTextureIndexAtPosition(randomX, randomZ);

@@ -69,7 +69,7 @@ public class CorpseManager : MonoBehaviour
                 p.equip(shield, shieldItem);
                 p.equip(armor, armorItem);
                 p.ResetActions();
-                p.money = moneyCount;
+                p.money += moneyCount;
             }
             
             inventoryManager.InstantiateEquipSlot(weaponMelee);

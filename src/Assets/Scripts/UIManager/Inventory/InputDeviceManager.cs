@@ -9,6 +9,11 @@ public class InputDeviceManager : MonoBehaviour
         InputSystem.onActionChange += OnActionChange;
     }
 
+    private void OnDestroy()
+    {
+        InputSystem.onActionChange -= OnActionChange;
+    }
+
     [SerializeField]
     private GameObject virtualCursor;
 
