@@ -19,7 +19,7 @@ static class Play
         Constants.path2 = Path.Combine(dir, "saveIslandData.json");
     }
 
-    // the island's centres as a fresh start of the program has them; ships move the height of the second
+    // the island's centres as a fresh start of the program has them (ships set the height of IslandCenterCoord as they play)
     public static readonly Vector3 centerPoint = Constants.centerPoint, islandCenter = Constants.IslandCenterCoord;
 
     public static void NewGame(int seed = 7)
