@@ -25,7 +25,7 @@ public class MiningMiniGameManager : MonoBehaviour
         Player player = FindObjectOfType<Player>();
         if (player)
         {
-            if (player.gatheringSkillLevel == Constants.SkillLevel.Novice)
+            if (player.gatheringSkillLevel == Constants.SkillLevel.Inexperienced)
             {
                 OreCount = 3;
                 BaseOreCount = 3;

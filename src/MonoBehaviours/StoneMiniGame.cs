@@ -98,7 +98,7 @@ public class StoneMiniGame : MonoBehaviour
         Player player = FindObjectOfType<Player>();
         if (player)
         {
-            if (player.gatheringSkillLevel == Constants.SkillLevel.Novice)
+            if (player.gatheringSkillLevel == Constants.SkillLevel.Inexperienced)
             {
                 requiredHits = 3;
             }
@@ -124,7 +124,7 @@ public class StoneMiniGame : MonoBehaviour
     IEnumerator MoveHammer()
     {
         yield return new WaitForSeconds(0.5f);
-        if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.KeyboardMouse)
+        if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.MouseKeyboard)
         {
             hammer.anchoredPosition = mousePosition.action.ReadValue<Vector2>();
         }
@@ -136,7 +136,7 @@ public class StoneMiniGame : MonoBehaviour
         {
             Vector2 mousePos;
 
-            if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.KeyboardMouse)
+            if (inputDeviceManager.CurrentGameDevice == Constants.GameDevice.MouseKeyboard)
             {
                 mousePos = mousePosition.action.ReadValue<Vector2>();
             }

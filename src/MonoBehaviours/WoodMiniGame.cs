@@ -29,7 +29,7 @@ public class WoodMiniGame : MonoBehaviour
 
         if (player)
         {
-            if (player.gatheringSkillLevel == Constants.SkillLevel.Novice)
+            if (player.gatheringSkillLevel == Constants.SkillLevel.Inexperienced)
             {
                 hitNeeded = 4;
             }

@@ -32,7 +32,7 @@ public class FiberMiniGame : MonoBehaviour
 
         if (player)
         {
-            if(player.gatheringSkillLevel == Constants.SkillLevel.Novice)
+            if(player.gatheringSkillLevel == Constants.SkillLevel.Inexperienced)
             {
                 requiredPoints = 3;
             }

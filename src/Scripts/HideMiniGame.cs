@@ -33,7 +33,7 @@ public class HideMiniGame : MonoBehaviour
         Player player = FindObjectOfType<Player>();
 
         if (player) {
-            if (player.gatheringSkillLevel == Constants.SkillLevel.Novice) {
+            if (player.gatheringSkillLevel == Constants.SkillLevel.Inexperienced) {
                 rows = 4;
                 cols = 4;
             } else if(player.gatheringSkillLevel == Constants.SkillLevel.Proficient) {

@@ -243,7 +243,7 @@ public class NativeManager : MonoBehaviour, IEntity
             if (attacker.tag == "Enemy")
             {
                 EnemyManager em = attacker.GetComponent<EnemyManager>();
-                if (em && em.enemyType == Constants.EnemyType.Scout)
+                if (em && em.enemyType == Constants.EnemyType.Ranged)
                 {
                     standOff = true;
                 }

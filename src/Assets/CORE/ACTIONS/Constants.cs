@@ -28,8 +28,7 @@ public static class Constants
     public enum GameDevice
     {
         MouseKeyboard,
-        Gamepad,
-        KeyboardMouse = MouseKeyboard
+        Gamepad
     }
     
     public enum SpawnPointType
@@ -87,8 +86,7 @@ public static class Constants
     public enum EnemyType
     {
         Melee,
-        Ranged,
-        Scout = Ranged
+        Ranged
     }
     public enum HideMiniGamePieceType
     {
@@ -128,8 +126,7 @@ public static class Constants
     {
         Inexperienced, 
         Proficient,
-        Masterful,
-        Novice = Inexperienced
+        Masterful
     }
     
     
