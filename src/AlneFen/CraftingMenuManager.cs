@@ -243,7 +243,7 @@ public class CraftingMenuManager : MonoBehaviour
                 }
                 else if (player.craftingSkillLevel == Constants.SkillLevel.Masterful)
                 {
-                    usable.itemModifier = (int)(usable.itemBaseModifier * 2);
+                    usable.itemModifier = usable.itemBaseModifier * 2;
                 }
 
                 inventoryManager.AddItem(usable, recipe.craftCount, 0, -1);

@@ -61,10 +61,8 @@ public class WoodMiniGame : MonoBehaviour
             GameObject cutGameObject = Instantiate(cut, transform);
             RectTransform rectTransform = cutGameObject.GetComponent<RectTransform>();
             rectTransform.anchoredPosition = new Vector2(getXCoord(Polygon.anchoredPosition.y) + 44f, Polygon.anchoredPosition.y);
-            float point1 = rectTransform.anchoredPosition.y + rectTransform.rect.height / 2;
-            float point2 = rectTransform.anchoredPosition.y - rectTransform.rect.height / 2;
-            pointY1 = point1;
-            pointY2 = point2;
+            pointY1 = rectTransform.anchoredPosition.y + rectTransform.rect.height / 2;
+            pointY2 = rectTransform.anchoredPosition.y - rectTransform.rect.height / 2;
             cutRectTransform = rectTransform;
             currentHit++;
             return;

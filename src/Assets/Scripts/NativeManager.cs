@@ -73,7 +73,7 @@ public class NativeManager : MonoBehaviour, IEntity
         {
             Debug.LogError("HPslider not found");
         }
-        HPslider.value = (float)0;
+        HPslider.value = 0;
 
 
         currentState = Constants.NativeState.Roaming;
@@ -259,8 +259,7 @@ public class NativeManager : MonoBehaviour, IEntity
         if (damage < HP)
         {
             HP -= damage;
-            float res = 1 - (HP / maxHP);
-            HPslider.value = res;
+            HPslider.value = 1 - (HP / maxHP);
 
         }
         else

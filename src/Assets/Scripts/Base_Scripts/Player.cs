@@ -579,8 +579,7 @@ public class Player:MonoBehaviour,IEntity
                     HP -= damage;
                 }
                 
-                float playerHP = 1 - (HP / 100);
-                HPslider.value = playerHP;
+                HPslider.value = 1 - (HP / 100);
             }
             else
             {

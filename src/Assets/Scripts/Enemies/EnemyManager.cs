@@ -158,8 +158,7 @@ public class EnemyManager : MonoBehaviour, IEntity
         if (damage < HP)
         {
             HP -= damage;
-            float t = 1 - (HP / maxHP);
-            HPslider.value = t;
+            HPslider.value = 1 - (HP / maxHP);
         }
         else
         {
@@ -655,8 +654,7 @@ public class EnemyManager : MonoBehaviour, IEntity
         // Quaternion uses Radiants not Angles
         // Orient the player in the movement direction
 
-        // 57.29578 is the Rad2Deg constant
-        float angle = Mathf.Atan2(direction.x, direction.z) * 57.29578f;
+        float angle = Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
 
         // Slerp manager the movement between the two rotations
         transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, angle, 0), rotationSpeed * Time.deltaTime);
@@ -669,8 +667,7 @@ public class EnemyManager : MonoBehaviour, IEntity
         // Quaternion uses Radiants not Angles
         // Orient the player in the movement direction
 
-        // 57.29578 is the Rad2Deg constant
-        float angle = Mathf.Atan2(direction.x, direction.z) * 57.29578f;
+        float angle = Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
 
         // Slerp manager the movement between the two rotations
         transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, angle, 0), rotationSpeed * Time.deltaTime);
@@ -692,7 +689,7 @@ public class EnemyManager : MonoBehaviour, IEntity
             navMeshAgent.SetDestination(point);
 
             // Orient the player in the movement direction (Calculated on the complete point to point, not on the smalles advancements during the actual update)
-            float angle = Mathf.Atan2(direction.x, direction.z) * 57.29578f;
+            float angle = Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
             transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, angle, 0), rotationSpeed * Time.deltaTime);
         }
     }

@@ -495,8 +495,8 @@ public class ProceduralGenerator : MonoBehaviour
         {
             for (float z = 0; z < terrainHeight; z += 1.4f)
             {
-                float xCoord = (float)x / terrainWidth * scale;
-                float zCoord = (float)z / terrainHeight * scale;
+                float xCoord = x / terrainWidth * scale;
+                float zCoord = z / terrainHeight * scale;
                 float noiseValue = Mathf.PerlinNoise(xCoord, zCoord);
                 if (noiseValue > threshold)
                 {
