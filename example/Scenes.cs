@@ -65,7 +65,7 @@ namespace Example
 
         // the zones' textures: 0 green, 2 beach, 4 yellow grey, 5 yellow dirt
         static int Texture(float x, float z) =>
-            Inland(x, z) >= 0.8f ? 2 : x < Constants.IslandCenterCoord.x && z < Constants.IslandCenterCoord.z ? 4 : x < Constants.greedDirtPoint.x ? 0 : 5;
+            Inland(x, z) >= 0.8f ? 2 : x < Constants.IslandCenterCoord.x && z < Constants.IslandCenterCoord.z ? 4 : x < Constants.greenDirtPoint.x ? 0 : 5;
 
         static Terrain Terrain(string name, Vector3 origin, Vector3 size, bool island)
         {

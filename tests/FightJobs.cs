@@ -100,9 +100,9 @@ public class FightJobs
     public void SaveAndContinue()
     {
         NewGame();
-        Assert.False(File.Exists(Constants.path));
+        Assert.False(File.Exists(Constants.playerDataPath));
         Game.Wait(10);
-        Assert.True(File.Exists(Constants.path) && File.Exists(Constants.path2));
+        Assert.True(File.Exists(Constants.playerDataPath) && File.Exists(Constants.islandDataPath));
 
         GameObject bush = Nearest(g => g.name == "HerbResourceSpawnPoint(Clone)");
         WalkTo(bush.transform.position);
@@ -147,11 +147,11 @@ public class FightJobs
         Assert.Contains(All<Building>(), b => b.buildingType == Constants.BuildingType.Stonecutter);
         Assert.Contains((Constants.BuildingType.Stonecutter, true), generator.Structures);
 
-        File.Delete(Constants.path);
+        File.Delete(Constants.playerDataPath);
         Game.Perform("Pause");
         Game.Frame();
         Assert.True(Game.Click("Quit"));
-        Assert.True(File.Exists(Constants.path));
+        Assert.True(File.Exists(Constants.playerDataPath));
     }
 
     [Fact]

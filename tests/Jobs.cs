@@ -11,22 +11,22 @@ public class Jobs
     [Fact]
     public void MainMenu_NewGame_Play_Quit()
     {
-        File.WriteAllText(Constants.path, "{}");
-        File.WriteAllText(Constants.path2, "{}");
+        File.WriteAllText(Constants.playerDataPath, "{}");
+        File.WriteAllText(Constants.islandDataPath, "{}");
         Game.Start();
         Game.Frame();
         Assert.True(Game.Click("New Game"));
         Game.Frame();
         Assert.Equal(1, EngineHost.activeScene);
-        Assert.False(File.Exists(Constants.path) || File.Exists(Constants.path2));
+        Assert.False(File.Exists(Constants.playerDataPath) || File.Exists(Constants.islandDataPath));
 
-        File.WriteAllText(Constants.path, "{}");
+        File.WriteAllText(Constants.playerDataPath, "{}");
         Game.Start();
         Game.Frame();
         Assert.True(Game.Click("Play"));
         Game.Frame();
         Assert.Equal(1, EngineHost.activeScene);
-        Assert.True(File.Exists(Constants.path));
+        Assert.True(File.Exists(Constants.playerDataPath));
 
         Game.Start();
         Game.Frame();
@@ -67,8 +67,8 @@ public class Jobs
             Vector3 p = point.transform.position;
             int texture = Texture(p);
             bool inZone = texture == 2
-                || texture == 0 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.greedDirtPoint.x && p.z >= Constants.yellowGreenPoint.z && p.z <= Constants.greedDirtPoint.z
-                || texture == 5 && p.x >= center.x && p.x <= 197.9f && p.z >= Constants.yellowDirtPoint.z && p.z <= Constants.greedDirtPoint.z
+                || texture == 0 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.greenDirtPoint.x && p.z >= Constants.yellowGreenPoint.z && p.z <= Constants.greenDirtPoint.z
+                || texture == 5 && p.x >= center.x && p.x <= 197.9f && p.z >= Constants.yellowDirtPoint.z && p.z <= Constants.greenDirtPoint.z
                 || texture == 4 && p.x >= Constants.yellowGreenPoint.x && p.x <= Constants.yellowDirtPoint.x && p.z >= 18 && p.z <= center.z;
             Assert.True(inZone, point.name + " at " + p + " on texture " + texture);
         }

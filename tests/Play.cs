@@ -15,8 +15,8 @@ static class Play
     {
         string dir = Path.Combine(Path.GetTempPath(), "island-tests-" + Environment.ProcessId);
         Directory.CreateDirectory(dir);
-        Constants.path = Path.Combine(dir, "savePlayerData.json");
-        Constants.path2 = Path.Combine(dir, "saveIslandData.json");
+        Constants.playerDataPath = Path.Combine(dir, "savePlayerData.json");
+        Constants.islandDataPath = Path.Combine(dir, "saveIslandData.json");
     }
 
     // the island's centres as a fresh start of the program has them (ships set the height of IslandCenterCoord as they play)

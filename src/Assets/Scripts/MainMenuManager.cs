@@ -20,13 +20,13 @@ public class MainMenuManager : MonoBehaviour
 
     private void handleNewGameButton()
     {
-        if (File.Exists(Constants.path))
+        if (File.Exists(Constants.playerDataPath))
         {
-            File.Delete(Constants.path);
+            File.Delete(Constants.playerDataPath);
         }
-        if (File.Exists(Constants.path2))
+        if (File.Exists(Constants.islandDataPath))
         {
-            File.Delete(Constants.path2);
+            File.Delete(Constants.islandDataPath);
         }
         SceneManager.LoadScene(1);
     }

@@ -155,8 +155,8 @@ public class SaveManager : MonoBehaviour
     // loading island resources in advance
     private void loadIsland()
     {
-        if (File.Exists(Constants.path2)) {
-            IslandData data = JsonUtility.FromJson<IslandData>(File.ReadAllText(Constants.path2));
+        if (File.Exists(Constants.islandDataPath)) {
+            IslandData data = JsonUtility.FromJson<IslandData>(File.ReadAllText(Constants.islandDataPath));
             if (data.SpawnPointsLocation.Count == data.SpawnPointsName.Count) {
                 proceduralGenerator.placeEnvironmentalObjects();
                 for (int i = 0; i < data.SpawnPointsLocation.Count; i++) {
@@ -399,21 +399,21 @@ public class SaveManager : MonoBehaviour
     public void Save(PlayerData data)
     {
         string json = JsonUtility.ToJson(data); // Convert data to JSON
-        File.WriteAllText(Constants.path, json); // Write JSON to file     
+        File.WriteAllText(Constants.playerDataPath, json); // Write JSON to file     
     }
 
     public void Save(IslandData data)
     {
         string json = JsonUtility.ToJson(data); // Convert data to JSON
-        File.WriteAllText(Constants.path2, json); // Write JSON to file     
+        File.WriteAllText(Constants.islandDataPath, json); // Write JSON to file     
     }
 
     // Function to load player data from JSON file
     public void Load()
     {
-        if (File.Exists(Constants.path)) // Check if file exists
+        if (File.Exists(Constants.playerDataPath)) // Check if file exists
         {
-            PlayerData data = JsonUtility.FromJson<PlayerData>(File.ReadAllText(Constants.path)); // Read JSON and convert to PlayerData
+            PlayerData data = JsonUtility.FromJson<PlayerData>(File.ReadAllText(Constants.playerDataPath)); // Read JSON and convert to PlayerData
 
             player.transform.position = data.playerPosition; // Apply player position from data
             player.gatheringSkillLevel = data.gatheringSkillLevel;

@@ -12,14 +12,14 @@ public static class Constants
     public static List<string> painSounds = new List<string>{"pain1", "pain2", "pain3", "pain4", "pain5", "pain6", "pain7", "pain8", "pain9", "pain10",
         "pain11", "pain12", "pain13", "pain14", "pain15"};
 
-    public static string path = Path.Combine(Application.persistentDataPath, "savePlayerData.json");
-    public static string path2 = Path.Combine(Application.persistentDataPath, "saveIslandData.json");
+    public static string playerDataPath = Path.Combine(Application.persistentDataPath, "savePlayerData.json");
+    public static string islandDataPath = Path.Combine(Application.persistentDataPath, "saveIslandData.json");
     
     public static float BushWidth = 0.5f;
     public static float FiberCropWidth = 0.5f;
     public static float BoulderWidth = 3;
     public static float TreeWidth = 1;
-    public static float ConstrictionSiteWidth = 3.5f;
+    public static float ConstructionSiteWidth = 3.5f;
     
     public static int hideWaitTime = 10;
     public static int WoodWaitTime = 10;
@@ -148,7 +148,7 @@ public static class Constants
     public static Vector3 centerPoint = new Vector3(69.58f, 6.61f, 100.25f);
     public static Vector3 yellowGreenPoint = new Vector3(-38.59f, 4.5f, 75.27f);
     public static Vector3 yellowDirtPoint = new Vector3(166.05f, 4.34f, 36.61f);
-    public static Vector3 greedDirtPoint = new Vector3(97.9f, 5.25f, 159.6f);
+    public static Vector3 greenDirtPoint = new Vector3(97.9f, 5.25f, 159.6f);
  
     public static float rocksMutualMinDistance = 30;
     public static int numberOfBoulders = 8;

@@ -304,9 +304,9 @@ public class EnemyManager : MonoBehaviour, IEntity
                                     //This make sure the enemy can turn around
                                     rotationAim = Mathf.Clamp(rotationAim, 0.01f, 1f);
                                 
-                                    Quaternion angry = Quaternion.LookRotation(d);
+                                    Quaternion aimRotation = Quaternion.LookRotation(d);
 
-                                    transform.rotation = Quaternion.Slerp(transform.rotation, angry, rotationAim);
+                                    transform.rotation = Quaternion.Slerp(transform.rotation, aimRotation, rotationAim);
 
                                     return;
                                 }

@@ -50,8 +50,8 @@ public class ProceduralGenerator : MonoBehaviour
 
         // Zones
         Zone YellowGreyZone = new Zone { maxX = Constants.yellowDirtPoint.x, minX = Constants.yellowGreenPoint.x, maxZ = Constants.centerPoint.z, minZ = 18, textureIndex = 4 }; // Yellow Grey Zone, islandTexture index 4
-        Zone GreenZone = new Zone { maxX = Constants.greedDirtPoint.x, minX = Constants.yellowGreenPoint.x, maxZ = Constants.greedDirtPoint.z, minZ = Constants.yellowGreenPoint.z, textureIndex = 0 }; // Green Zone, islandTextureIndex 0
-        Zone YellowDirtZone = new Zone { maxX = 197.9f, minX = Constants.centerPoint.x, maxZ = Constants.greedDirtPoint.z, minZ = Constants.yellowDirtPoint.z, textureIndex = 5 }; // Yellow dirt zone, islandTextureIndex 5
+        Zone GreenZone = new Zone { maxX = Constants.greenDirtPoint.x, minX = Constants.yellowGreenPoint.x, maxZ = Constants.greenDirtPoint.z, minZ = Constants.yellowGreenPoint.z, textureIndex = 0 }; // Green Zone, islandTextureIndex 0
+        Zone YellowDirtZone = new Zone { maxX = 197.9f, minX = Constants.centerPoint.x, maxZ = Constants.greenDirtPoint.z, minZ = Constants.yellowDirtPoint.z, textureIndex = 5 }; // Yellow dirt zone, islandTextureIndex 5
         Zone Beach = new Zone { maxX = island.transform.position.x + island.terrainData.size.x, minX = island.transform.position.x, maxZ = island.transform.position.z + island.terrainData.size.z, minZ = island.transform.position.z, textureIndex = 2 }; // Beach Zone
 
 
@@ -604,7 +604,7 @@ public class ProceduralGenerator : MonoBehaviour
     {
         for (int i = 0; i < constructionSites.Length; i++)
         {
-            if (Vector3.Distance(constructionSites[i].gameObject.transform.position, position) < Constants.ConstrictionSiteWidth)
+            if (Vector3.Distance(constructionSites[i].gameObject.transform.position, position) < Constants.ConstructionSiteWidth)
             {
                 return false;
             }
